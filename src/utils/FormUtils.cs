@@ -1,0 +1,29 @@
+using System;
+using System.Windows.Forms;
+
+using System.Runtime.InteropServices;
+
+using System.Drawing;
+
+namespace Valvobex.utils
+{
+    /// <summary>
+    /// Windows Forms helpers.
+    /// </summary>
+    public class FormUtils
+    {
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        public static extern int ShowScrollBar(IntPtr hWnd, int bar, int show);
+
+        /// <summary>
+        /// 实现隐藏TabPage的选项卡
+        /// </summary>
+        /// <param name="tabPage"></param>
+        public static void hideTabPageHead(TabPage tabPage)
+        {
+            // Clipping the page to its own bounds hides the tab header strip.
+            tabPage.Region = new Region(new RectangleF(tabPage.Left, tabPage.Top, tabPage.Width, tabPage.Height));
+        }
+
+    }
+}

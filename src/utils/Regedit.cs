@@ -1,0 +1,35 @@
+using Microsoft.Win32;
+
+namespace Valvobex.utils
+{
+    /// <summary>
+    /// Reads and writes values under HKEY_CURRENT_USER\SOFTWARE.
+    /// </summary>
+    public class Regedit
+    {
+        private const string SUB_KEY = "SOFTWARE";
+        private static readonly RegistryKey HKML;
+        private static readonly RegistryKey SOFTWARE;
+
+        static Regedit()
+        {
+            HKML = Registry.CurrentUser;
+            // The key is opened once, for writing, when the class is first used.
+            SOFTWARE = HKML.OpenSubKey(SUB_KEY, true);
+        }
+
+        public static object GetData(string node, string name)
+        {
+            RegistryKey Key = SOFTWARE.OpenSubKey(node, true);
+            // Returns null if the node does not exist.
+            return Key?.GetValue(name);
+        }
+
+        public static void AddItem(string node, string name, object value)
+        {
+            RegistryKey Key = SOFTWARE.CreateSubKey(node);
+            Key?.SetValue(name, value);
+        }
+
+    }
+}

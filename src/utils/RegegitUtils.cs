@@ -1,0 +1,28 @@
+using Microsoft.Win32;
+
+namespace Valvobex.utils
+{
+    public class RegegitUtils
+    {
+        //写入注册表后，当用JS调用时能正确打开应用程序来运行。 
+        //调用JS的HTML代码：用<a>标签将其括起来,如：<a href=unity3dcustom://rungame?sys:param:wait:cmd>运行本地自定义URL协议程序</a> 
+        public static void setJsOpen(string name,string exePath)
+        {
+            RegistryKey myRegistr = Registry.ClassesRoot;//HKEY_CLASSES_ROOT注册表子键
+
+            RegistryKey unity3dCustom = myRegistr.CreateSubKey(name);
+            unity3dCustom.SetValue("", name + "Protocol");
+            unity3dCustom.SetValue("URL Protocol", name + "Protocol");
+
+            RegistryKey icon = unity3dCustom.CreateSubKey("DefaultIcon");
+            // ",1" picks the icon at index 1 inside the executable.
+            icon.SetValue("", exePath + ",1");
+
+            RegistryKey commo = unity3dCustom.CreateSubKey(@"shell\open\command");
+            commo.SetValue("", "\"" + exePath + "\" \"%1\"");
+
+        
+        }
+
+    }
+}
