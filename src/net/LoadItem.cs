@@ -39,7 +39,7 @@ namespace Valvobex.net
         }
 
         /// <summary>
-        /// Stores a parsed response so that callbacks can read it later through getRawJson.
+        /// Stores the request's Json, which SingleURLLoader sends as the application/json body.
         /// </summary>
         public void setRawJson(Json json)
         {

@@ -164,6 +164,7 @@ namespace Valvobex.net.socket
         public void destroy()
         {
             closeManually();
+            _isDestroy = true;
             _arrSendQueue.Clear();
             _arrSendQueue = null;
             _arrSendHeartQueue.Clear();
@@ -199,7 +200,6 @@ namespace Valvobex.net.socket
                 {
                 }
             }
-            _isDestroy = true;
         }
 
         public void close()

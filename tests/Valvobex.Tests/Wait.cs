@@ -1,0 +1,28 @@
+using System;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace Valvobex.Tests
+{
+    static class Wait
+    {
+        /// <summary>Polls cond every 10 ms for up to ms milliseconds.</summary>
+        public static bool until(Func<bool> cond, int ms = 5000)
+        {
+            for (int waited = 0; waited < ms; waited += 10)
+            {
+                if (cond()) return true;
+                Thread.Sleep(10);
+            }
+            return cond();
+        }
+
+        /// <summary>Reads exactly len bytes from the stream.</summary>
+        public static byte[] read(NetworkStream stream, int len)
+        {
+            byte[] buf = new byte[len];
+            for (int got = 0; got < len;) got += stream.Read(buf, got, len - got);
+            return buf;
+        }
+    }
+}
