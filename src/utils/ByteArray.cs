@@ -269,8 +269,7 @@ namespace Valvobex.utils
         /// <param name="len">期望读取的长度</param>
         public void readBytes(ByteArray bytes, int offset, int len)
         {
-            // The limit is capacity, not length, so a read can return unused bytes past the data.
-            if (this._capacity - this._position < len) len = this._capacity - this._position;
+            if (this._length - this._position < len) len = this._length - this._position;
             Array.Copy(this._byte, this._position, bytes._byte, offset, len);
             // The target's length only grows, so writing into the middle of a buffer keeps its
             // tail.

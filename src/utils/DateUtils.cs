@@ -23,8 +23,7 @@ namespace Valvobex.utils
             if (s != "" && s != null)
             {
                 _beginTime = getNowTicks();
-                // getFromTimeStr drops the seconds and throws if the text does not have both a
-                // date part and a time part.
+                // getFromTimeStr throws if the text does not have both a date part and a time part.
                 _serverTime = getFromTimeStr(s);
             }
         }
@@ -59,19 +58,17 @@ namespace Valvobex.utils
         //从1970.1.1 8:0:0 开始到现在的 毫秒数
         public static long getMilliscond()
         {
-            // Subtracting 2880*60*1000 ms (48 hours) moves the result back two days from local
-            // midnight on 1970-01-01.
-            return (long)DateTime.Now.Subtract(DateTime.Parse("1970-1-1 0:0:0")).TotalMilliseconds - 2880 * 60 * 1000;
+            return (long)DateTime.Now.Subtract(DateTime.Parse("1970-1-1 0:0:0")).TotalMilliseconds - 8 * 60 * 60 * 1000;
         }
         //从1970.1.1 8:0:0 开始到现在的 毫秒数
         public static long getMilliscond(String timestr)
         {
-            return (long)getFromTimeStr(timestr).Subtract(DateTime.Parse("1970-1-1 0:0:0")).TotalMilliseconds - 2880 * 60 * 1000;
+            return (long)getFromTimeStr(timestr).Subtract(DateTime.Parse("1970-1-1 0:0:0")).TotalMilliseconds - 8 * 60 * 60 * 1000;
         }
         //从1970.1.1 8:0:0 开始到现在的 毫秒数
         public static long getMilliscond(DateTime dt)
         {
-            return (long)dt.Subtract(DateTime.Parse("1970-1-1 0:0:0")).TotalMilliseconds - 2880 * 60 * 1000;
+            return (long)dt.Subtract(DateTime.Parse("1970-1-1 0:0:0")).TotalMilliseconds - 8 * 60 * 60 * 1000;
         }
 
         /// <summary>
@@ -123,8 +120,8 @@ namespace Valvobex.utils
 
 
         /// <summary>
-        /// Accepts "yyyy-M-d H:m" or "yyyy/M/d H:m" with any trailing ":s"; seconds are always set
-        /// to 0.
+        /// Accepts "yyyy-M-d H:m" or "yyyy/M/d H:m" with an optional ":s"; without it the seconds
+        /// are 0.
         /// </summary>
         public static DateTime getFromTimeStr(string s)
         {
@@ -133,7 +130,7 @@ namespace Valvobex.utils
             if (date.Length == 1) date = arr[0].Split('/');
             string[] time = arr[1].Split(':');
 
-            DateTime d = new DateTime(int.Parse(date[0]), int.Parse(date[1]), int.Parse(date[2]), int.Parse(time[0]), int.Parse(time[1]), 0);
+            DateTime d = new DateTime(int.Parse(date[0]), int.Parse(date[1]), int.Parse(date[2]), int.Parse(time[0]), int.Parse(time[1]), time.Length > 2 ? int.Parse(time[2]) : 0);
 
             return d;
         }

@@ -39,12 +39,10 @@ namespace Valvobex.utils
         /// <returns></returns>
         public static byte[] encryptOneNet(string secret, string message)
         {
-            // The secret is first Base64-decoded to text by Base64Utils, then that text is UTF-8
-            // encoded as the key.
+            // The key is the Base64-decoded bytes of the secret.
             secret = secret ?? "";
-            secret = Base64Utils.decode(secret);
+            byte[] keyByte = Base64Utils.decodeBytes(secret);
             UTF8Encoding encode = new UTF8Encoding();
-            byte[] keyByte = encode.GetBytes(secret);
             byte[] messageBytes = encode.GetBytes(message);
             using (var hmacsha256 = new HMACSHA256(keyByte))
             {

@@ -31,5 +31,18 @@ namespace Valvobex.Tests
             Assert.Equal(new byte[] { 1, 6, 2, 0xF7 }, GlsbUtils.getCmd("1"));
             Assert.Null(GlsbUtils.getCmd("256"));
         }
+
+        [Fact]
+        public void startSkipsAHeaderThatStaysInTheFrame()
+        {
+            Assert.Equal(new byte[] { 0xAA, 1, 2, 3, 6 }, CryptUtils.add8(new byte[] { 0xAA, 1, 2, 3 }, 1, 4));
+            byte[] frame = Encoding.ASCII.GetBytes("#123456789");
+            byte[] crc32 = CryptUtils.crc32(frame, 1, 10);
+            Assert.Equal(14, crc32.Length);
+            Assert.Equal((byte)'#', crc32[0]);
+            Assert.Equal(new byte[] { 0x26, 0x39, 0xF4, 0xCB }, new[] { crc32[10], crc32[11], crc32[12], crc32[13] });
+            byte[] modbus = CryptUtils.crc16(frame, 1, 10);
+            Assert.Equal(0x4B37, modbus[10] | modbus[11] << 8);
+        }
     }
 }

@@ -17,7 +17,7 @@ namespace Valvobex.geom.utils
         public static byte[] add8(byte[] bytes, int start, int len)
         {
             byte[] crypt = new byte[len + 1];
-            System.Array.Copy(bytes, 0, crypt, 0, len + start);
+            System.Array.Copy(bytes, 0, crypt, 0, len);
             byte tmp = 0;
             for (int i = start; i < len; i++)
             {
@@ -38,7 +38,7 @@ namespace Valvobex.geom.utils
         public static byte[] add08(byte[] bytes, int start, int len)
         {
             byte[] crypt = new byte[len + 1];
-            System.Array.Copy(bytes, 0, crypt, 0, len + start);
+            System.Array.Copy(bytes, 0, crypt, 0, len);
             byte tmp = 0;
             for (int i = start; i < len; i++)
             {
@@ -58,7 +58,7 @@ namespace Valvobex.geom.utils
         public static byte[] xor8(byte[] bytes, int start, int len)
         {
             byte[] crypt = new byte[len + 1];
-            System.Array.Copy(bytes, 0, crypt, 0, len + start);
+            System.Array.Copy(bytes, 0, crypt, 0, len);
             byte tmp = 0;
             for (int i = start; i < len; i++)
             {
@@ -78,7 +78,7 @@ namespace Valvobex.geom.utils
         public static byte[] add16(byte[] bytes, int start, int len)
         {
             byte[] crypt = new byte[len + 2];
-            System.Array.Copy(bytes, 0, crypt, 0, len + start);
+            System.Array.Copy(bytes, 0, crypt, 0, len);
             int tmp = 0;
             for (int i = start; i < len; i++)
             {
@@ -99,7 +99,7 @@ namespace Valvobex.geom.utils
         public static byte[] crc16(byte[] bytes, int start, int len)
         {
             byte[] crypt = new byte[len + 2];
-            System.Array.Copy(bytes, 0, crypt, 0, len + start);
+            System.Array.Copy(bytes, 0, crypt, 0, len);
             int tmp = CRC16.calcCrc16(bytes, start, len);
             crypt[len] = (byte)(tmp & 0xff);
             crypt[len + 1] = (byte)((tmp >> 8) & 0xff);
@@ -116,7 +116,7 @@ namespace Valvobex.geom.utils
         public static byte[] crc16CCITT(byte[] bytes, int start, int len)
         {
             byte[] crypt = new byte[len + 2];
-            System.Array.Copy(bytes, 0, crypt, 0, len + start);
+            System.Array.Copy(bytes, 0, crypt, 0, len);
             int tmp = Crc16CCITT.calc(bytes, start, len);
             crypt[len] = (byte)(tmp & 0xff);
             crypt[len + 1] = (byte)((tmp >> 8) & 0xff);
@@ -134,11 +134,11 @@ namespace Valvobex.geom.utils
         public static byte[] crc32(byte[] bytes, int start, int len)
         {
             byte[] crypt = new byte[len + 4];
-            System.Array.Copy(bytes, 0, crypt, 0, len + start);
+            System.Array.Copy(bytes, 0, crypt, 0, len);
             int i, j;
             long crc = 0xFFFFFFFF;
 
-            for (i = 0; i < len; i++)
+            for (i = start; i < len; i++)
             {
                 crc ^= bytes[i];
                 for (j = 7; j >= 0; j--)    // Do eight times.

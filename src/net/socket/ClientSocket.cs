@@ -391,7 +391,6 @@ namespace Valvobex.net.socket
                     _callback?.Invoke("send back error: " + e.Message);
                     System.Console.WriteLine("send back error: " + e.ToString());
                 }
-                // _currentSend is cleared here, but sendLoop never assigns it in this code.
                 if (!_cache || result.IsCompleted)
                 {
                     _currentSend = null;
@@ -476,6 +475,7 @@ namespace Valvobex.net.socket
                             {
                                 if (_currentSend != null)
                                     _arrSendQueue.Insert(0, _currentSend);
+                                _currentSend = null;
                                 _isSending = false;
                                 reconnect();
                             }
@@ -513,9 +513,11 @@ namespace Valvobex.net.socket
                                     else if (bytes != null)
                                     {
                                         _lastSendTime = DateUtils.getNowTicks();
+                                        _currentSend = bytes;
                                         if (!isConnected())
                                         {
                                             _arrSendQueue.Insert(0, _currentSend);
+                                            _currentSend = null;
                                             _isSending = false;
                                             reconnect();
                                         }
