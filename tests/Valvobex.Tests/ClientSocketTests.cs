@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Valvobex.net.socket;
 using Valvobex.net.socket.server.utils;
 using Xunit;
@@ -60,6 +61,41 @@ namespace Valvobex.Tests
                 Assert.False(client.isConnected());
                 Assert.Equal(0, stream.Read(new byte[1], 0, 1));
             }
+            listener.Stop();
+        }
+
+        [Fact]
+        public void reconnectsAfterADropUnlessPausedOrClosedManually()
+        {
+            int port = PortUtils.getValidPort();
+            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            ClientSocket client = new ClientSocket(new MsgHandle());
+            int connects = 0, closes = 0;
+            client.addEventListener("socket_connect", () => connects++);
+            client.addEventListener("socket_close", () => closes++);
+            client.reconnectCheckInterval = 20;
+            client.connect("127.0.0.1", port);
+            TcpClient first = listener.AcceptTcpClient();
+            Assert.True(Wait.until(() => connects == 1));
+            client.pause();
+            client.checkOpen(true, 0);
+            first.Close();
+            Thread.Sleep(300);
+            Assert.False(listener.Pending());
+
+            client.resume();
+            Assert.True(Wait.until(() => listener.Pending()));
+            TcpClient second = listener.AcceptTcpClient();
+            Assert.True(Wait.until(() => connects == 2 && client.isConnected()));
+            Assert.Equal(1, closes);
+
+            client.closeManually();
+            Thread.Sleep(300);
+            Assert.False(listener.Pending());
+            Assert.Equal(2, connects);
+            client.destroy();
+            second.Close();
             listener.Stop();
         }
     }

@@ -609,7 +609,7 @@ namespace Valvobex.net.socket
                     {
                         // A fresh drop is first recorded and reported; the connect is tried only
                         // after _reconnectTime has passed.
-                        if (!_isConnecting && !_isPaused)
+                        if (!_isConnecting && !_isPaused && !_isClose)
                         {
                             long tt = DateUtils.getNowTicks();
                             if (_reconnectCheckTime != long.MaxValue)
