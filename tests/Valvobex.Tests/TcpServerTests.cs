@@ -14,10 +14,10 @@ namespace Valvobex.Tests
         {
             public Session session;
             public List<byte> received = new List<byte>();
-            public bool closed;
+            public bool closed, idled;
             public void setSession(Session session) { this.session = session; }
             public void bytesReady(ByteArray bytes) { lock (received) received.AddRange(bytes.toArray()); }
-            public void idle() { }
+            public void idle() { idled = true; }
             public void close() { closed = true; }
         }
 
@@ -48,6 +48,13 @@ namespace Valvobex.Tests
                 Assert.Equal(new byte[] { 9, 8 }, Wait.read(stream, 2));
                 server.broadcast(new byte[] { 7 });
                 Assert.Equal(new byte[] { 7 }, Wait.read(stream, 1));
+
+                long later = DateUtils.getNowTicks() + 61 * 1000;
+                Assert.False(factory.handle.session.checkIdle(later));
+                Assert.True(factory.handle.idled);
+                Session bare = new Session(client.Client);
+                Assert.False(bare.checkIdle(DateUtils.getNowTicks()));
+                Assert.True(bare.checkIdle(later));
 
                 server.close();
                 Assert.True(factory.handle.closed);
