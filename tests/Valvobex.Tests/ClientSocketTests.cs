@@ -75,6 +75,8 @@ namespace Valvobex.Tests
             client.addEventListener("socket_connect", () => connects++);
             client.addEventListener("socket_close", () => closes++);
             client.reconnectCheckInterval = 20;
+            // the watcher is started once connected, so that only one runs
+            client.checkOpen(false, 0);
             client.connect("127.0.0.1", port);
             TcpClient first = listener.AcceptTcpClient();
             Assert.True(Wait.until(() => connects == 1));

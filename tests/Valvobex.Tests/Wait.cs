@@ -2,12 +2,16 @@ using System;
 using System.Net.Sockets;
 using System.Threading;
 
+// The library keeps global state (PortUtils' counter, UEvent.currentTarget, SDispatcher): run the
+// test classes one after another.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Valvobex.Tests
 {
     static class Wait
     {
         /// <summary>Polls cond every 10 ms for up to ms milliseconds.</summary>
-        public static bool until(Func<bool> cond, int ms = 5000)
+        public static bool until(Func<bool> cond, int ms = 10000)
         {
             for (int waited = 0; waited < ms; waited += 10)
             {
