@@ -10,17 +10,6 @@ namespace Valvobex.Tests
     // J12 TCP client
     public class ClientSocketTests
     {
-        class MsgHandle : IClientMsgHandle
-        {
-            public byte[] last;
-            public void packData(byte[] bytes, int len, IPEndPoint point)
-            {
-                byte[] copy = new byte[len];
-                System.Array.Copy(bytes, copy, len);
-                last = copy;
-            }
-        }
-
         class Transmitter : IDataTransmitter
         {
             public byte[] next = { 0xB1, 0xB2 };

@@ -10,19 +10,6 @@ namespace Valvobex.Tests
     // J13 UDP endpoint
     public class UdpTests
     {
-        class MsgHandle : IClientMsgHandle
-        {
-            public byte[] last;
-            public IPEndPoint from;
-            public void packData(byte[] bytes, int len, IPEndPoint point)
-            {
-                byte[] copy = new byte[len];
-                System.Array.Copy(bytes, copy, len);
-                from = point;
-                last = copy;
-            }
-        }
-
         [Fact]
         public void exchangesDatagramsAndBroadcastsToSendersSeen()
         {
