@@ -1,3 +1,5 @@
+using System;
+using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -87,6 +89,52 @@ namespace Valvobex.Tests
             Assert.Equal(2, connects);
             client.destroy();
             second.Close();
+            listener.Stop();
+        }
+
+        [Fact]
+        public void destroyWhileASendIsInFlightLeavesTheProgramRunning()
+        {
+            // the test host lives on past an exception on a pool thread, where a program ends: so
+            // this test assembly runs the case as a program of its own (Program.Main)
+            Process run = Process.Start(new ProcessStartInfo("mono", "\"" + new Uri(typeof(ClientSocketTests).Assembly.CodeBase).LocalPath + "\"") { UseShellExecute = false });
+            Assert.True(run.WaitForExit(30000));
+            Assert.Equal(0, run.ExitCode);
+        }
+
+        /// <summary>destroy() while 20 frames of 1 MB are queued for a peer that never reads.</summary>
+        internal static void destroyWhileSending()
+        {
+            int port = PortUtils.getValidPort();
+            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            ClientSocket client = new ClientSocket(new MsgHandle());
+            client.connect("127.0.0.1", port);
+            using (TcpClient peer = listener.AcceptTcpClient())
+            {
+                Wait.until(() => client.isConnected());
+                for (int i = 0; i < 20; i++) client.send(new byte[1024 * 1024]);
+                Thread.Sleep(100);
+                client.destroy();
+                Thread.Sleep(500);
+            }
+            listener.Stop();
+        }
+
+        [Fact]
+        public void connectsAgainAfterAnAddressThatDoesNotParse()
+        {
+            int port = PortUtils.getValidPort();
+            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+            listener.Start();
+            ClientSocket client = new ClientSocket(new MsgHandle());
+            bool connected = false;
+            client.addEventListener("socket_connect", () => connected = true);
+            Assert.False(client.connect("300.1.2.3", port));
+            Assert.True(client.connect("127.0.0.1", port));
+            using (TcpClient peer = listener.AcceptTcpClient())
+                Assert.True(Wait.until(() => connected));
+            client.destroy();
             listener.Stop();
         }
     }

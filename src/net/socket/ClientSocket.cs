@@ -158,17 +158,15 @@ namespace Valvobex.net.socket
             }
         }
         /// <summary>
-        /// Clears and nulls the queues and aborts every worker thread. The object cannot be reused
-        /// afterwards.
+        /// Clears the queues, which stay as the send locks, and aborts every worker thread. The
+        /// object cannot be reused afterwards.
         /// </summary>
         public void destroy()
         {
             closeManually();
             _isDestroy = true;
             _arrSendQueue.Clear();
-            _arrSendQueue = null;
             _arrSendHeartQueue.Clear();
-            _arrSendHeartQueue = null;
             _socket = null;
             if (_sendThread != null)
             {
@@ -296,6 +294,7 @@ namespace Valvobex.net.socket
             {
                 _callback?.Invoke("connect error: " + e.Message);
                 System.Console.WriteLine("connect error: " + e.ToString());
+                _isConnecting = false;
                 return false;
             }
             return true;
