@@ -71,12 +71,14 @@ namespace za.capricorn.net
                 catch (WebException e)
                 {
                     item.isError = true;
-                    msg = e.Response != null ? read(e.Response, null) : e.Message;
+                    // 服务器回的是 JSON 就原样交出，否则交出失败信息
+                    string answer = e.Response != null ? read(e.Response, null) : null;
+                    msg = answer != null && Json.decode(answer) != null ? answer : errorJson(e.Message);
                 }
                 catch (Exception e)
                 {
                     item.isError = true;
-                    msg = e.Message;
+                    msg = errorJson(e.Message);
                 }
             }
             try
@@ -90,6 +92,16 @@ namespace za.capricorn.net
             {
                 Console.WriteLine("load callback error: " + e.ToString());
             }
+        }
+
+        /// <summary>
+        /// 把失败信息包成 {"msg":...}：error 收到的文本按 JSON 解析
+        /// </summary>
+        private static string errorJson(string message)
+        {
+            Json js = new Json();
+            js.put("msg", message);
+            return Json.encode(js);
         }
 
         private static string request(LoadItem item)

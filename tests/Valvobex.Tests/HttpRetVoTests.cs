@@ -35,7 +35,7 @@ namespace Valvobex.Tests
         }
 
         /// <summary>Answers the next request with the text that answer builds from its body.</summary>
-        void serve(Func<string, string> answer)
+        void serve(Func<string, string> answer, int status = 200)
         {
             _listener.BeginGetContext(result =>
             {
@@ -46,6 +46,7 @@ namespace Valvobex.Tests
                 using (StreamReader reader = new StreamReader(ctx.Request.InputStream, Encoding.UTF8))
                     _body = reader.ReadToEnd();
                 byte[] bytes = Encoding.UTF8.GetBytes(answer(_body));
+                ctx.Response.StatusCode = status;
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 ctx.Response.Close();
             }, null);
@@ -92,6 +93,32 @@ namespace Valvobex.Tests
             HttpRetVo.load(_url, new Json(), (json, data) => { }, null, onErr);
             wait(done);
             Assert.Equal("registered", got.getString("msg"));
+        }
+
+        [Fact]
+        public void failedRequestsReachOnErrWithTheirMessage()
+        {
+            Json got = null;
+            ManualResetEvent done = new ManualResetEvent(false);
+            HttpRetVo.CallBack onErr = (json, data) => { got = json; done.Set(); };
+
+            serve(body => "<html><body>Not Found</body></html>", 404);
+            HttpRetVo.load(_url, new Json(), (json, data) => { }, null, onErr);
+            wait(done);
+            Assert.Contains("404", got.getString("msg"));
+
+            done.Reset();
+            serve(body => "{\"msg\":\"server says\"}", 500);
+            HttpRetVo.load(_url, new Json(), (json, data) => { }, null, onErr);
+            wait(done);
+            Assert.Equal("server says", got.getString("msg"));
+
+            done.Reset();
+            got = null;
+            _listener.Stop();
+            HttpRetVo.load(_url, new Json(), (json, data) => { }, null, onErr);
+            wait(done);
+            Assert.NotEmpty(got.getString("msg"));
         }
 
         [Fact]
