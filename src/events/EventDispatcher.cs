@@ -229,7 +229,8 @@ namespace Valvobex.events
         /// <returns>有这个监听器就返回true，反之返回false</returns>
         public virtual bool hasEventListener(string type)
         {
-            return _dict.Contains(type);
+            Hash hash = this._dict[type] as Hash;
+            return hash != null && hash.Count > 0;
         }
 
         /// <summary>

@@ -685,7 +685,7 @@ namespace Valvobex.utils
         /// <param name="needLen">需要的长度</param>
         protected virtual void checkExpand(int needLen)
         {
-            if (_autoExpand)
+            if (_autoExpand && _expandStep > 0)
             {              
 
                 // needLen now holds the shortfall past the current capacity; zero or less means no

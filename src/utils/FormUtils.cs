@@ -21,8 +21,8 @@ namespace Valvobex.utils
         /// <param name="tabPage"></param>
         public static void hideTabPageHead(TabPage tabPage)
         {
-            // Clipping the page to its own bounds hides the tab header strip.
-            tabPage.Region = new Region(new RectangleF(tabPage.Left, tabPage.Top, tabPage.Width, tabPage.Height));
+            // Clipping the TabControl to the page's bounds hides the tab header strip.
+            tabPage.Parent.Region = new Region(new RectangleF(tabPage.Left, tabPage.Top, tabPage.Width, tabPage.Height));
         }
 
     }

@@ -53,5 +53,19 @@ namespace Valvobex.Tests
             one.position = 0;
             Assert.Equal(1, one.readBytes(10).length);
         }
+
+        [Fact]
+        public void expandStepZeroDoesNotGrow()
+        {
+            ByteArray bytes = new ByteArray(2);
+            bytes.expandStep = 0;
+            System.Exception thrown = null;
+            Assert.True(Wait.ends(() =>
+            {
+                try { bytes.writeInt(1); }
+                catch (System.Exception e) { thrown = e; }
+            }));
+            Assert.IsType<System.ArgumentException>(thrown);
+        }
     }
 }

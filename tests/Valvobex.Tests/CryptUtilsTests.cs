@@ -21,7 +21,7 @@ namespace Valvobex.Tests
             byte[] modbus = CryptUtils.crc16(check, 0, 9);
             Assert.Equal(0x4B37, modbus[9] | modbus[10] << 8);
             byte[] ccitt = CryptUtils.crc16CCITT(check, 0, 9);
-            Assert.Equal(0x29B1, ccitt[9] | ccitt[10] << 8);
+            Assert.Equal(0x29B1, ccitt[9] << 8 | ccitt[10]);
             // CRC-32 (IEEE) of "123456789" is 0xCBF43926, appended low byte first
             byte[] crc32 = CryptUtils.crc32(check, 0, 9);
             Assert.Equal(new byte[] { 0x26, 0x39, 0xF4, 0xCB }, new[] { crc32[9], crc32[10], crc32[11], crc32[12] });

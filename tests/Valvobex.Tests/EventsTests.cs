@@ -50,5 +50,17 @@ namespace Valvobex.Tests
             SDispatcher.dispatchEvent("events_test", 4);
             Assert.Equal(4, global);
         }
+
+        [Fact]
+        public void hasNoListenerOnceItsOnlyOneIsRemoved()
+        {
+            EventDispatcher ed = new EventDispatcher();
+            EventDispatcher.Callback only = () => { };
+            ed.addEventListener("evt", only);
+            ed.removeEventListener("evt", only);
+            Assert.False(ed.hasEventListener("evt"));
+            ed.addEventListener("evt", only);
+            Assert.True(ed.hasEventListener("evt"));
+        }
     }
 }

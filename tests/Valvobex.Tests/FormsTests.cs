@@ -16,12 +16,17 @@ namespace Valvobex.Tests
         [Fact]
         public void hidesTabHeadsAndTurnsOnDoubleBuffering()
         {
-            using (TabControl tabs = new TabControl { Width = 200, Height = 100 })
+            using (Form form = new Form())
             {
+                TabControl tabs = new TabControl { Width = 200, Height = 100 };
                 TabPage page = new TabPage("one");
                 tabs.TabPages.Add(page);
+                form.Controls.Add(tabs);
+                form.Show();
                 FormUtils.hideTabPageHead(page);
-                Assert.Equal(new System.Drawing.RectangleF(page.Left, page.Top, page.Width, page.Height), page.Region.GetBounds(page.CreateGraphics()));
+                // the header strip above the page is clipped away, the page itself stays
+                Assert.False(tabs.Region.IsVisible(page.Left + 5, 2));
+                Assert.True(tabs.Region.IsVisible(page.Left + 5, page.Top + 5));
             }
             using (ListView list = new ListView())
             using (DataGridView grid = new DataGridView())

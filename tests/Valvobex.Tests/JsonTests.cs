@@ -49,6 +49,27 @@ namespace Valvobex.Tests
         }
 
         [Fact]
+        public void refusesASpaceBeforeAClosingBracketWithoutHanging()
+        {
+            Json[] got = { new Json(), new Json(), new Json() };
+            Assert.True(Wait.ends(() =>
+            {
+                got[0] = Json.decode("{\"a\":\"x\" }");
+                got[1] = Json.decode("{\"a\":{\"b\":1} }");
+                got[2] = Json.decode("[\"a\" ]");
+            }));
+            Assert.Equal(new Json[3], got);
+        }
+
+        [Fact]
+        public void encodesBooleansInArraysInLowerCase()
+        {
+            Json js = new Json();
+            js.put("arr", new ArrayList { 1, "two", false });
+            Assert.Equal("{\"arr\":[1,\"two\",false]}", Json.encode(js));
+        }
+
+        [Fact]
         public void beautifiesAsTextOrHtml()
         {
             Json js = Json.decode("{\"a\":1,\"b\":[2]}");

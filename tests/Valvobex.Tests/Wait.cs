@@ -21,6 +21,14 @@ namespace Valvobex.Tests
             return cond();
         }
 
+        /// <summary>Runs action on a background thread; false when it has not returned within ms.</summary>
+        public static bool ends(Action action, int ms = 5000)
+        {
+            Thread thread = new Thread(() => action()) { IsBackground = true };
+            thread.Start();
+            return thread.Join(ms);
+        }
+
         /// <summary>Reads exactly len bytes from the stream.</summary>
         public static byte[] read(NetworkStream stream, int len)
         {

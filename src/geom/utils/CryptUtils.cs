@@ -118,8 +118,8 @@ namespace Valvobex.geom.utils
             byte[] crypt = new byte[len + 2];
             System.Array.Copy(bytes, 0, crypt, 0, len);
             int tmp = Crc16CCITT.calc(bytes, start, len);
-            crypt[len] = (byte)(tmp & 0xff);
-            crypt[len + 1] = (byte)((tmp >> 8) & 0xff);
+            crypt[len] = (byte)((tmp >> 8) & 0xff);
+            crypt[len + 1] = (byte)(tmp & 0xff);
             return crypt;
         }
         

@@ -301,6 +301,8 @@ namespace Valvobex.utils.json
 						{
 							break;
 						}
+						else
+							goto Error;
 					}
 					else
 					{
@@ -504,6 +506,8 @@ namespace Valvobex.utils.json
 				{
 					break;
 				}
+				else
+					goto Error;
 			}
 
 			return arr;

@@ -89,7 +89,7 @@ namespace Valvobex.utils.json
 				baseType.IndexOf("Single") != -1 ||
 				baseType.IndexOf("Double") != -1)
 				{
-					s += v.ToString();
+					s += v.ToString().ToLower();
 				}
 				else if (baseType.IndexOf("String") != -1 || baseType.IndexOf("Char") != -1)
 				{
