@@ -41,6 +41,11 @@ namespace Valvobex.Tests
             sel.setCondition("id", 3);
             sel.setRightBracket();
             Assert.Equal("select * from dev  where  ( d_id=3 ) ", sel.getSql());
+
+            sel.clearCondition();
+            sel.setOrderBy("id", "desc");
+            sel.setLimit(5);
+            Assert.Equal("select * from dev  ORDER BY d_id desc limit 5", sel.getSql());
         }
     }
 }

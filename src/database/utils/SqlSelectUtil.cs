@@ -119,7 +119,9 @@ namespace Valvobex.database.utils
 
         public override string getSql()
         {
-            return "select " + this._front + this._end + (_condition != "" ? " where " : "") + _condition;
+            //只有排序或limit时不写where
+            bool onlyTail = _condition.StartsWith(" ORDER BY ") || _condition.StartsWith(" limit ");
+            return "select " + this._front + this._end + (_condition != "" && !onlyTail ? " where " : "") + _condition;
         }
 
     }
