@@ -1,4 +1,6 @@
 using System.Collections;
+using System.Globalization;
+using System.Threading;
 using Valvobex.utils.json;
 using Xunit;
 
@@ -33,6 +35,38 @@ namespace Valvobex.Tests
             Assert.True(back.has("none"));
             Assert.Null(back.get("none"));
             Assert.Equal(new ArrayList { "name", "n", "ok", "arr", "child", "none" }, back.getAllKeys());
+        }
+
+        [Fact]
+        public void aBackslashBeforeAnEscapedCharacterSurvivesBothWays()
+        {
+            Json js = new Json();
+            js.put("q", "a\\\"b");
+            js.put("n", "c\\\n");
+            string text = Json.encode(js);
+            Assert.Equal("{\"q\":\"a\\\\\\\"b\",\"n\":\"c\\\\\\n\"}", text);
+            Json back = Json.decode(text);
+            Assert.Equal("a\\\"b", back.getString("q"));
+            Assert.Equal("c\\\n", back.getString("n"));
+        }
+
+        [Fact]
+        public void decimalsKeepTheirPointInACommaCulture()
+        {
+            CultureInfo before = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Json js = new Json();
+                js.put("v", 1.5);
+                js.put("arr", new ArrayList { 0.25 });
+                Assert.Equal("{\"v\":1.5,\"arr\":[0.25]}", Json.encode(js));
+                Assert.Equal(1.5, Json.decode("{\"v\":1.5}").getDouble("v"));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = before;
+            }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Text;
 
 namespace Valvobex.utils.json
@@ -62,7 +63,7 @@ namespace Valvobex.utils.json
                     // JSON if they contain quotes.
                     sb.Append("\"").Append(o).Append("\"");
                 }
-                else sb.Append(o);
+                else sb.Append(o == null ? "null" : Convert.ToString(o, CultureInfo.InvariantCulture).ToLower());
             }
             // Closes on its own line at the parent's indent.
             sb.Append(crlf ?? "").Append(prev).Append("]");
@@ -108,7 +109,7 @@ namespace Valvobex.utils.json
                 {
                     sb.Append("\"").Append(o).Append("\"");
                 }
-                else sb.Append(o);
+                else sb.Append(o == null ? "null" : Convert.ToString(o, CultureInfo.InvariantCulture).ToLower());
 
             }
             sb.Append(crlf ?? "").Append(prev).Append("}");

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Text;
 
 namespace Valvobex.utils.json
@@ -530,7 +531,7 @@ namespace Valvobex.utils.json
 			{
 				arr.Add(1);
 
-				arr.Add((double.Parse(str)));
+				arr.Add((double.Parse(str, CultureInfo.InvariantCulture)));
 			}
 			else
 			{

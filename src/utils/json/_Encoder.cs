@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 
 namespace Valvobex.utils.json
 {
@@ -89,7 +90,7 @@ namespace Valvobex.utils.json
 				baseType.IndexOf("Single") != -1 ||
 				baseType.IndexOf("Double") != -1)
 				{
-					s += v.ToString().ToLower();
+					s += System.Convert.ToString(v, CultureInfo.InvariantCulture).ToLower();
 				}
 				else if (baseType.IndexOf("String") != -1 || baseType.IndexOf("Char") != -1)
 				{
@@ -114,7 +115,7 @@ namespace Valvobex.utils.json
 		string simpleValue(object key, object value)
 		{
 			// Lower-casing turns True and False into true and false, as JSON needs.
-			return "\"" + key?.ToString() + "\":" + value.ToString().ToLower();
+			return "\"" + key?.ToString() + "\":" + System.Convert.ToString(value, CultureInfo.InvariantCulture).ToLower();
 		}
 
 		string ps(object value)
@@ -134,8 +135,8 @@ namespace Valvobex.utils.json
 		}
 
 		/// <summary>
-		/// Replaces each sc with t, except where the text before it ends in a backslash; there sc
-		/// is kept as it is.
+		/// Replaces each sc with t, except where the text before it ends in an odd number of
+		/// backslashes, which escape it; there sc is kept as it is.
 		/// </summary>
 		public static string convert(string v, string sc,string t)
 		{
@@ -145,7 +146,7 @@ namespace Valvobex.utils.json
 			{
 				if (i > 0)
 				{
-					if (!arr[i - 1].EndsWith("\\"))
+					if ((arr[i - 1].Length - arr[i - 1].TrimEnd('\\').Length) % 2 == 0)
 						v += t;
 					else
 						v += sc;
