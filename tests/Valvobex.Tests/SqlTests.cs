@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Threading;
 using Valvobex.database.utils;
 using Xunit;
 
@@ -15,6 +17,28 @@ namespace Valvobex.Tests
             ins.put("ch", 'x');
             ins.put("ms", 10L);
             Assert.Equal("insert into `dev`(`d_name`, `d_port`, `d_ch`, `d_ms`) values('O''Neil', 502, 'x', 10)", ins.getSql());
+        }
+
+        [Fact]
+        public void decimalsKeepTheirPointInACommaCulture()
+        {
+            CultureInfo before = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                SqlInsertUtil ins = new SqlInsertUtil("dev");
+                ins.put("v", 1.5);
+                ins.put("f", 0.25f);
+                Assert.Equal("insert into `dev`(`v`, `f`) values(1.5, 0.25)", ins.getSql());
+                SqlSelectUtil sel = new SqlSelectUtil("dev");
+                sel.select("*");
+                sel.setCondition("v", 1.5, ">");
+                Assert.Equal("select * from dev  where v>1.5", sel.getSql());
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = before;
+            }
         }
 
         [Fact]

@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace Valvobex.database.utils
 {
     public class SqlInsertUtil : SqlBaseUtil
@@ -43,14 +45,14 @@ namespace Valvobex.database.utils
         {
             name = _prev + name;
             this._front += (_b ? ", `" : "`") + name + "`";
-            this._end += (_b ? ", " : "") + value.ToString();
+            this._end += (_b ? ", " : "") + value.ToString(CultureInfo.InvariantCulture);
             _b = true;
         }
         public override void put(string name, float value)
         {
             name = _prev + name;
             this._front += (_b ? ", `" : "`") + name + "`";
-            this._end += (_b ? ", " : "") + value.ToString();
+            this._end += (_b ? ", " : "") + value.ToString(CultureInfo.InvariantCulture);
             _b = true;
         }
         public override string getSql()

@@ -1,3 +1,5 @@
+using System.Globalization;
+
 namespace Valvobex.database.utils
 {
     public class SqlSelectUtil : SqlBaseUtil
@@ -89,7 +91,7 @@ namespace Valvobex.database.utils
                 this._condition += " " + union + " ";
             _bLeft = false;
 
-            this._condition += name + fuhao + value.ToString();
+            this._condition += name + fuhao + value.ToString(CultureInfo.InvariantCulture);
         }
         public void setCondition(string name, char value, string fuhao = "=", string union = "and")
         {
