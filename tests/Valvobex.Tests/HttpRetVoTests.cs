@@ -122,6 +122,24 @@ namespace Valvobex.Tests
         }
 
         [Fact]
+        public void anAnswerWithNoJsonIsLoggedAsBadData()
+        {
+            serve(body => "plain text");
+            StringWriter output = new StringWriter();
+            TextWriter before = Console.Out;
+            Console.SetOut(TextWriter.Synchronized(output));
+            try
+            {
+                HttpRetVo.load(_url, new Json(), (json, data) => { }, null, (json, data) => { });
+                Assert.True(Wait.until(() => output.ToString().Contains("返回数据有问题")));
+            }
+            finally
+            {
+                Console.SetOut(before);
+            }
+        }
+
+        [Fact]
         public void uploadSendsFieldsAndFilesAsMultipart()
         {
             string file = Path.GetTempFileName();
@@ -154,12 +172,12 @@ namespace Valvobex.Tests
             serve(body => "{\"code\":200}");
             Json js = new Json();
             js.put("a", 1);
-            js.put("b", "x");
+            js.put("b", "x y&c=1");
             Json got = null;
             ManualResetEvent done = new ManualResetEvent(false);
             HttpRetVo.loadParams(_url, js, (json, data) => { got = json; done.Set(); });
             wait(done);
-            Assert.Equal("?a=1&b=x", _query);
+            Assert.Equal("?a=1&b=x+y%26c%3D1", _query);
         }
     }
 }

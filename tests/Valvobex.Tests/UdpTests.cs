@@ -41,6 +41,12 @@ namespace Valvobex.Tests
                 b.send("127.0.0.1", portA, new byte[] { 4 });
                 Assert.True(Wait.until(() => inA.last != null));
                 Assert.Equal(new byte[] { 4 }, inA.last);
+
+                // a datagram past 1024 bytes comes through whole
+                inA.last = null;
+                b.send("127.0.0.1", portA, new byte[2000]);
+                Assert.True(Wait.until(() => inA.last != null));
+                Assert.Equal(2000, inA.last.Length);
             }
             finally
             {

@@ -94,7 +94,7 @@ namespace Valvobex.net.httpret
                     this.url += "&";
                 _isFirst = false;
 
-                this.url += key + "=" + value;
+                this.url += key + "=" + System.Net.WebUtility.UrlEncode(value);
             }
         }
 
@@ -113,7 +113,7 @@ namespace Valvobex.net.httpret
             //如果上层指出不需要切，就直接解析json
             if (needCheckRetStr)
             {
-                s = s.Substring(s.IndexOf('{'));
+                s = s.Substring(Math.Max(0, s.IndexOf('{')));
                 s = s.Substring(0, s.LastIndexOf('}') + 1);
             }
             Json json = Json.decode(s, false, true);

@@ -404,8 +404,10 @@ namespace Valvobex.net.socket
 
         void connectCallback(IAsyncResult result)
         {
-            // This runs on an I/O thread. It is ignored if the socket was closed or destroyed
-            // while the connect was pending.
+            // This runs on an I/O thread. It is ignored if the socket was closed, destroyed or
+            // replaced by a newer attempt while the connect was pending.
+            if (result.AsyncState != _socket)
+                return;
             _isConnecting = false;
             if (_socket == null)
                 return;

@@ -161,11 +161,10 @@ namespace Valvobex.net.socket.server.udp
             lock (_dict)
             {
                 count = _arrAll.Count;
-            }
-            // The count is read under the lock, but the list itself is read outside it.
-            for (int i = 0; i < count; i++)
-            {
-                send(_arrAll[i], bytes);
+                for (int i = 0; i < count; i++)
+                {
+                    send(_arrAll[i], bytes);
+                }
             }
         }
 
@@ -198,7 +197,7 @@ namespace Valvobex.net.socket.server.udp
         {
             int result;
             string key;
-            byte[] bytes = new byte[1024];
+            byte[] bytes = new byte[65536];
             EndPoint anyPoint = new IPEndPoint(IPAddress.Any, 0);
             do
             {

@@ -94,6 +94,7 @@ namespace Valvobex.net.socket.tcp.server
                 return false;
             }
 
+            this._port = port;
             this._threadSelect = new Thread(watch);
             this._threadSelect.IsBackground = true;
             this._threadSelect.Start();
