@@ -269,7 +269,9 @@ namespace Valvobex.utils
         /// <param name="len">期望读取的长度</param>
         public void readBytes(ByteArray bytes, int offset, int len)
         {
-            if (this._length - this._position < len) len = this._length - this._position;
+            if (this._length - this._position < len) len = Math.Max(0, this._length - this._position);
+            // checkExpand counts from the target's position; the copy ends at offset + len.
+            bytes.checkExpand(offset + len - bytes._position);
             Array.Copy(this._byte, this._position, bytes._byte, offset, len);
             // The target's length only grows, so writing into the middle of a buffer keeps its
             // tail.
@@ -501,7 +503,7 @@ namespace Valvobex.utils
         /// <param name="offset">目标偏移量</param>
         public void writeBytes(ByteArray bytes, int offset)
         {
-            writeBytes(bytes, offset, bytes.length);
+            writeBytes(bytes, offset, bytes.length - offset);
         }
 
         /// <summary>
@@ -720,6 +722,9 @@ namespace Valvobex.utils
             ByteArray newba = new ByteArray(_length);
             Array.Copy(_byte, newba._byte, _length);
             newba._length = _length;
+            newba._isLittleEndian = _isLittleEndian;
+            newba._autoExpand = _autoExpand;
+            newba._expandStep = _expandStep;
             return newba;
         }
     }

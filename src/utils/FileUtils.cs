@@ -76,7 +76,8 @@ namespace Valvobex.utils
         public static bool isDir(FileInfo fi)
         {
            
-            if ((fi.Attributes & FileAttributes.Directory) != 0)
+            // A missing path has every attribute bit set.
+            if (fi.Attributes != (FileAttributes)(-1) && (fi.Attributes & FileAttributes.Directory) != 0)
             {
                 return true;
             }

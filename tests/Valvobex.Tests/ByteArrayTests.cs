@@ -52,6 +52,21 @@ namespace Valvobex.Tests
             one.writeByte(1);
             one.position = 0;
             Assert.Equal(1, one.readBytes(10).length);
+            one.position = 5;
+            Assert.Equal(0, one.readBytes(2).length);
+        }
+
+        [Fact]
+        public void copiesIntoSmallTargetsAndFromAnOffset()
+        {
+            ByteArray source = new ByteArray(new byte[] { 1, 2, 3, 4 });
+            ByteArray target = new ByteArray(2);
+            source.readBytes(target);
+            Assert.Equal(new byte[] { 1, 2, 3, 4 }, target.toArray());
+
+            ByteArray tail = new ByteArray();
+            tail.writeBytes(source, 1);
+            Assert.Equal(new byte[] { 2, 3, 4 }, tail.toArray());
         }
 
         [Fact]

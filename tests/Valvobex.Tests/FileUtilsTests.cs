@@ -32,6 +32,7 @@ namespace Valvobex.Tests
 
                 Assert.True(FileUtils.isDir(dir));
                 Assert.False(FileUtils.isDir(text));
+                Assert.False(FileUtils.isDir(Path.Combine(dir, "missing")));
                 Assert.Equal(new[] { text }, FileUtils.getFiles(dir).ToArray());
                 Assert.Equal(3, FileUtils.getFiles(dir, true).Count);
 
