@@ -20,15 +20,19 @@ namespace Valvobex.utils
 
         public static object GetData(string node, string name)
         {
-            RegistryKey Key = SOFTWARE.OpenSubKey(node, true);
-            // Returns null if the node does not exist.
-            return Key?.GetValue(name);
+            using (RegistryKey Key = SOFTWARE.OpenSubKey(node, true))
+            {
+                // Returns null if the node does not exist.
+                return Key?.GetValue(name);
+            }
         }
 
         public static void AddItem(string node, string name, object value)
         {
-            RegistryKey Key = SOFTWARE.CreateSubKey(node);
-            Key?.SetValue(name, value);
+            using (RegistryKey Key = SOFTWARE.CreateSubKey(node))
+            {
+                Key?.SetValue(name, value);
+            }
         }
 
     }

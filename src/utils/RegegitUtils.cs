@@ -20,6 +20,9 @@ namespace Valvobex.utils
 
             RegistryKey commo = unity3dCustom.CreateSubKey(@"shell\open\command");
             commo.SetValue("", "\"" + exePath + "\" \"%1\"");
+            commo.Close();
+            icon.Close();
+            unity3dCustom.Close();
 
         
         }

@@ -40,10 +40,6 @@ namespace Valvobex.utils
             }
             return str;
         }
-        /// <summary>
-        /// For a negative value 1 &lt;&lt; 31 &amp; b is negative, so the sign bit prints as "0";
-        /// only bits 0 to 30 come out right.
-        /// </summary>
         public static string toBinaryStr(int b)
         {
             String str = "";
@@ -51,7 +47,7 @@ namespace Valvobex.utils
             {
 
                 //1乘以2的i次方和后几位相与，为0则那一位为0，否则为1  
-                str = ((1 << i & b) > 0 ? "1" : "0") + str;
+                str = ((1 << i & b) != 0 ? "1" : "0") + str;
             }
             return str;
         }
@@ -149,9 +145,11 @@ namespace Valvobex.utils
 
         public static SizeF getStrSize(string str, string font, int fontSize)
         {
-            // Measures with the given font in points; the Font itself is not disposed here.
+            // Measures with the given font in points.
             Graphics g = Graphics.FromImage(image);
-            SizeF sizeF = g.MeasureString(str, new Font(font, fontSize));
+            SizeF sizeF;
+            using (Font f = new Font(font, fontSize))
+                sizeF = g.MeasureString(str, f);
             g.Dispose();
             return sizeF;
         }

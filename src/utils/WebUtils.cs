@@ -18,6 +18,7 @@ namespace Valvobex.utils
                 if (regkey != null)
                 {
                     string str = regkey.GetValue("").ToString();
+                    regkey.Close();
                     // Keeps only the text up to the first space, which breaks if the registered
                     // path is quoted and contains spaces.
                     str = str.Split(new char[] { ' ' })[0];
