@@ -135,6 +135,7 @@ namespace Valvobex.events
         public virtual void dispatchEvent(string type)
         {
             Hash hash = null;
+            EventDispatcher outer = UEvent.currentTarget;
             UEvent.currentTarget = this;
             if ((hash = this._dict[type] as Hash) != null)
             {
@@ -144,7 +145,7 @@ namespace Valvobex.events
                     (it.Value as Callback).Invoke();
                 }
             }
-            UEvent.currentTarget = null;
+            UEvent.currentTarget = outer;
         }
         /// <summary>
         /// 派发一个事件
@@ -160,6 +161,7 @@ namespace Valvobex.events
         public virtual void dispatchEvent<T>(string type, T arg)
         {
             Hash hash = null;
+            EventDispatcher outer = UEvent.currentTarget;
             UEvent.currentTarget = this;
             if ((hash = this._dict[type] as Hash) != null)
             {
@@ -169,7 +171,7 @@ namespace Valvobex.events
                     (it.Value as Callback<T>).Invoke(arg);
                 }
             }
-            UEvent.currentTarget = null;
+            UEvent.currentTarget = outer;
         }
         /// <summary>
         /// 派发一个事件
@@ -185,6 +187,7 @@ namespace Valvobex.events
         public virtual void dispatchEvent<T1, T2>(string type, T1 arg1, T2 arg2)
         {
             Hash hash = null;
+            EventDispatcher outer = UEvent.currentTarget;
             UEvent.currentTarget = this;
             if ((hash = this._dict[type] as Hash) != null)
             {
@@ -194,7 +197,7 @@ namespace Valvobex.events
                     (it.Value as Callback<T1, T2>).Invoke(arg1, arg2);
                 }
             }
-            UEvent.currentTarget = null;
+            UEvent.currentTarget = outer;
         }
         /// <summary>
         /// 派发一个事件
@@ -210,6 +213,7 @@ namespace Valvobex.events
         public virtual void dispatchEvent<T1, T2, T3>(string type, T1 arg1, T2 arg2, T3 arg3)
         {
             Hash hash = null;
+            EventDispatcher outer = UEvent.currentTarget;
             UEvent.currentTarget = this;
             if ((hash = this._dict[type] as Hash) != null)
             {
@@ -219,7 +223,7 @@ namespace Valvobex.events
                     (it.Value as Callback<T1, T2, T3>).Invoke(arg1, arg2, arg3);
                 }
             }
-            UEvent.currentTarget = null;
+            UEvent.currentTarget = outer;
         }
 
         /// <summary>
