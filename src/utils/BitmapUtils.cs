@@ -74,7 +74,7 @@ namespace Valvobex.utils
 			        b.SetPixel(x, y, Color.FromArgb((int)(pixColor.A * val), pixColor.R, pixColor.G, pixColor.B));
 			    }
 			}
-			return (Bitmap) b;	
+			return b;	
         }
 
         /// <summary>
@@ -99,7 +99,7 @@ namespace Valvobex.utils
                     b.SetPixel(i, j, Color.FromArgb(pixColor.A, r, g, bb));
                 }
             }
-            return (Bitmap)b;
+            return b;
         }
         
         
@@ -173,7 +173,7 @@ namespace Valvobex.utils
 	                b.SetPixel(x, y, Color.FromArgb(pixColor.A, ret, ret, ret));
 				}		
 			}
-			return (Bitmap) b;	
+			return b;	
         }
 
         public static Bitmap CopyToBpp(Bitmap b, int bpp)
@@ -186,7 +186,7 @@ namespace Valvobex.utils
             IntPtr hbm = b.GetHbitmap();
             BITMAPINFO bmi;
             bmi = new BITMAPINFO();
-            bmi.biSize = (uint)40;
+            bmi.biSize = 40;
             bmi.biWidth = w;
             // A positive height gives a bottom-up DIB.
             bmi.biHeight = h;

@@ -142,7 +142,7 @@ namespace Valvobex.utils
 
                 for (int i = 0; i < name_arr.Length; i++)
                 {
-                    com_name = name_arr[i].ToString();
+                    com_name = name_arr[i];
                     // Empty names are skipped.
                     if (com_name == null || com_name.Length == 0) continue;
 

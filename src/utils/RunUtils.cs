@@ -172,14 +172,14 @@ namespace Valvobex.utils
             {
                 p.Kill();
             }
-            catch (Exception e1)
+            catch
             {
             }
             try
             {
                 p.Close();
             }
-            catch (Exception e1)
+            catch
             {
             }
         }
@@ -199,8 +199,6 @@ namespace Valvobex.utils
        	/// </summary>
        	public static string runAndRet(string cmd,string arguments) {			
             Process p = new Process();
-	
-			p = new Process();
 			p.StartInfo.FileName = "cmd.exe";
 			p.StartInfo.UseShellExecute = false;
 			p.StartInfo.RedirectStandardInput = true;

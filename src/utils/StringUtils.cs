@@ -115,7 +115,6 @@ namespace Valvobex.utils
             if (s == null) return null;
             s = s.Trim();
             if (s.Length == 0) return null;
-            byte b;
             string[] arr = splits(s, " ");
             // With no spaces, the text is cut into pairs; an odd final character is dropped, e.g.
             // "ABC" gives one byte 0xAB.
@@ -132,8 +131,7 @@ namespace Valvobex.utils
             {
                 for (int i = 0; i < arr.Length; i++)
                 {
-                    b = Convert.ToByte(arr[i], 16);
-                    out_[i] = b;
+                    out_[i] = Convert.ToByte(arr[i], 16);
                 }
             }
             catch
@@ -299,10 +297,8 @@ namespace Valvobex.utils
         /// <returns></returns>
         public static string uncode(string str)
         {
-            string outStr = "";
             Regex reg = new Regex(@"(?i)\\u([0-9a-f]{4})");
-            outStr = reg.Replace(str, delegate(Match m1) { return ((char)Convert.ToInt32(m1.Groups[1].Value, 16)).ToString(); });
-            return outStr;
+            return reg.Replace(str, delegate(Match m1) { return ((char)Convert.ToInt32(m1.Groups[1].Value, 16)).ToString(); });
         }
 
         /// <summary>

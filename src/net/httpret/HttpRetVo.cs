@@ -177,9 +177,7 @@ namespace Valvobex.net.httpret
             }
             else
             {
-                string prefix = (msg != null && msg != "") ? msg : _errTips;
-                outS = prefix;
-                Log.log(prefix, true);
+                Log.log(outS = (msg != null && msg != "") ? msg : _errTips, true);
             }
 
             if (needErrorText && outS != "" && _onErr != null)

@@ -26,9 +26,9 @@ namespace Valvobex.utils.zip
             }
             else
             {
-                byte[] rawData = System.Text.Encoding.UTF8.GetBytes(rawString.ToString());
+                byte[] rawData = System.Text.Encoding.UTF8.GetBytes(rawString);
                 byte[] zippedData = Deflate.Compress(rawData);
-                return (string)(Convert.ToBase64String(zippedData));
+                return Convert.ToBase64String(zippedData);
             }
         }
         /// <summary>
@@ -41,7 +41,7 @@ namespace Valvobex.utils.zip
             // Null or empty bytes give "" instead of compressing an empty stream.
             if (bytes == null || bytes.Length == 0) return "";
             byte[] zippedData = Deflate.Compress(bytes);
-            return (string)(Convert.ToBase64String(zippedData));
+            return Convert.ToBase64String(zippedData);
         }
         /// <summary>
         /// 压缩数据
@@ -98,8 +98,8 @@ namespace Valvobex.utils.zip
             {
                 // Throws FormatException on invalid Base64 and an exception on corrupt Deflate
                 // data.
-                byte[] zippedData = Convert.FromBase64String(zippedString.ToString());
-                return (string)(System.Text.Encoding.UTF8.GetString(Decompress(zippedData)));
+                byte[] zippedData = Convert.FromBase64String(zippedString);
+                return System.Text.Encoding.UTF8.GetString(Decompress(zippedData));
             }
         }
         /// <summary>

@@ -25,9 +25,9 @@ namespace Valvobex.utils.zip
             }
             else
             {
-                byte[] rawData = System.Text.Encoding.UTF8.GetBytes(rawString.ToString());
+                byte[] rawData = System.Text.Encoding.UTF8.GetBytes(rawString);
                 byte[] zippedData = Compress(rawData);
-                return (string)(Convert.ToBase64String(zippedData));
+                return Convert.ToBase64String(zippedData);
             }
         }
         /// <summary>
@@ -80,8 +80,8 @@ namespace Valvobex.utils.zip
             else
             {
                 // Bad Base64 or gzip data throws; nothing is caught here.
-                byte[] zippedData = Convert.FromBase64String(zippedString.ToString());
-                return (string)(System.Text.Encoding.UTF8.GetString(Decompress(zippedData)));
+                byte[] zippedData = Convert.FromBase64String(zippedString);
+                return System.Text.Encoding.UTF8.GetString(Decompress(zippedData));
             }
         }
         /// <summary>
