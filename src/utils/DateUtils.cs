@@ -29,12 +29,12 @@ namespace Valvobex.utils
         }
 
         /// <summary>
-        /// Ticks are 100 ns, so dividing by 10000 gives milliseconds. This is not a Unix epoch
+        /// The current time in milliseconds counted from DateTime.Ticks. This is not a Unix epoch
         /// value.
         /// </summary>
         public static long getNowTicks()
         {
-            return DateTime.Now.Ticks / 10000;
+            return DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
         }
 
         public static string getServerTime()

@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 using System.Net.NetworkInformation;
+using System.Net.Sockets;
 
 namespace Valvobex.utils
 {
@@ -43,9 +44,8 @@ namespace Valvobex.utils
             IPHostEntry iphostentry = Dns.GetHostEntry(strHostName);
             foreach (IPAddress ipaddress in iphostentry.AddressList)
             {
-                // "InterNetwork" is the name of the IPv4 address family, so IPv6 addresses are
-                // left out.
-                if (ipaddress.AddressFamily.ToString() == "InterNetwork")
+                // Only IPv4 addresses are listed; IPv6 addresses are left out.
+                if (ipaddress.AddressFamily == AddressFamily.InterNetwork)
                 {
                     list.Add(ipaddress.ToString());
                 }

@@ -676,8 +676,8 @@ namespace Valvobex.net.socket
                 }
                 catch (SocketException e)
                 {
-                    // 10035 is WSAEWOULDBLOCK, which means the socket is still connected.
-                    if (e.NativeErrorCode.Equals(10035))
+                    // WouldBlock means the socket is still connected.
+                    if (e.SocketErrorCode == SocketError.WouldBlock)
                     {
                         ret = true;
                     }

@@ -153,7 +153,7 @@ namespace Valvobex.utils.json
 			if (tempch == '[')
 			{
 				json.isArray = true;
-				json.put("___ARRAY___", parseArray(str));
+				json.put(Json.ARRAY_KEY, parseArray(str));
 				return json;
 			}
 			else

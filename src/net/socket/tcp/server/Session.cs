@@ -154,7 +154,7 @@ namespace Valvobex.net.socket.tcp.server
                 }
                 catch (SocketException e)
                 {
-                    if (e.NativeErrorCode.Equals(10035))
+                    if (e.SocketErrorCode == SocketError.WouldBlock)
                         b = true;
                     else
                         b = false;

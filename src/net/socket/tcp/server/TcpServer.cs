@@ -249,7 +249,7 @@ namespace Valvobex.net.socket.tcp.server
                     }
                     catch (Exception e)
                     {
-                        if (!session.isConnected() || ((e is SocketException) && (!(e as SocketException).NativeErrorCode.Equals(10035))))
+                        if (!session.isConnected() || ((e is SocketException) && (e as SocketException).SocketErrorCode != SocketError.WouldBlock))
                         {
                     
                         lock (this._sessions)
