@@ -9,7 +9,7 @@ namespace Valvobex.utils
 	/// </summary>
 	internal class MD5Utils
 	{
-		static char[] hexDigist = {
+		static char[] hexDigits = {
             '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', 'a', 'b', 'c', 'd', 'e',
             'f'
         };
@@ -28,8 +28,8 @@ namespace Valvobex.utils
            for (int i = 0; i < 16; i++)
            {
                byte b = bRet[i];
-               str[k++] = hexDigist[b >> 4 & 0xf];
-               str[k++] = hexDigist[b & 0xf];
+               str[k++] = hexDigits[b >> 4 & 0xf];
+               str[k++] = hexDigits[b & 0xf];
            }
            return new String(str);
         }

@@ -58,20 +58,20 @@ namespace Valvobex.utils
         public static IList portIsUsed() 
         {
             IPGlobalProperties properties = IPGlobalProperties.GetIPGlobalProperties();
-            IPEndPoint[] point1 = properties.GetActiveTcpListeners();
-            IPEndPoint[] point2 = properties.GetActiveUdpListeners();
-            TcpConnectionInformation[] informations = properties.GetActiveTcpConnections();
+            IPEndPoint[] tcpListeners = properties.GetActiveTcpListeners();
+            IPEndPoint[] udpListeners = properties.GetActiveUdpListeners();
+            TcpConnectionInformation[] tcpConnections = properties.GetActiveTcpConnections();
 
             // A port can appear more than once, since TCP listeners, UDP listeners and TCP
             // connections are all added with no deduplication.
             IList ports_arr = new ArrayList();
 
-            foreach (IPEndPoint iPEndPoint in point1)
-                ports_arr.Add(iPEndPoint.Port);
-            foreach (IPEndPoint iPEndPoint1 in point2)
-                ports_arr.Add(iPEndPoint1.Port);
-            foreach (TcpConnectionInformation tcpConnectionInformation in informations)
-                ports_arr.Add(tcpConnectionInformation.LocalEndPoint.Port);
+            foreach (IPEndPoint point in tcpListeners)
+                ports_arr.Add(point.Port);
+            foreach (IPEndPoint point in udpListeners)
+                ports_arr.Add(point.Port);
+            foreach (TcpConnectionInformation connection in tcpConnections)
+                ports_arr.Add(connection.LocalEndPoint.Port);
 
             return ports_arr;
 

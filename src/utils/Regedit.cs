@@ -8,14 +8,14 @@ namespace Valvobex.utils
     public class Regedit
     {
         private const string SUB_KEY = "SOFTWARE";
-        private static readonly RegistryKey HKML;
+        private static readonly RegistryKey HKCU;
         private static readonly RegistryKey SOFTWARE;
 
         static Regedit()
         {
-            HKML = Registry.CurrentUser;
+            HKCU = Registry.CurrentUser;
             // The key is opened once, for writing, when the class is first used.
-            SOFTWARE = HKML.OpenSubKey(SUB_KEY, true);
+            SOFTWARE = HKCU.OpenSubKey(SUB_KEY, true);
         }
 
         public static object GetData(string node, string name)

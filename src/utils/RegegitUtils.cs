@@ -8,21 +8,21 @@ namespace Valvobex.utils
         //调用JS的HTML代码：用<a>标签将其括起来,如：<a href=unity3dcustom://rungame?sys:param:wait:cmd>运行本地自定义URL协议程序</a> 
         public static void setJsOpen(string name,string exePath)
         {
-            RegistryKey myRegistr = Registry.ClassesRoot;//HKEY_CLASSES_ROOT注册表子键
+            RegistryKey classesRoot = Registry.ClassesRoot;//HKEY_CLASSES_ROOT注册表子键
 
-            RegistryKey unity3dCustom = myRegistr.CreateSubKey(name);
-            unity3dCustom.SetValue("", name + "Protocol");
-            unity3dCustom.SetValue("URL Protocol", name + "Protocol");
+            RegistryKey protocol = classesRoot.CreateSubKey(name);
+            protocol.SetValue("", name + "Protocol");
+            protocol.SetValue("URL Protocol", name + "Protocol");
 
-            RegistryKey icon = unity3dCustom.CreateSubKey("DefaultIcon");
+            RegistryKey icon = protocol.CreateSubKey("DefaultIcon");
             // ",1" picks the icon at index 1 inside the executable.
             icon.SetValue("", exePath + ",1");
 
-            RegistryKey commo = unity3dCustom.CreateSubKey(@"shell\open\command");
-            commo.SetValue("", "\"" + exePath + "\" \"%1\"");
-            commo.Close();
+            RegistryKey command = protocol.CreateSubKey(@"shell\open\command");
+            command.SetValue("", "\"" + exePath + "\" \"%1\"");
+            command.Close();
             icon.Close();
-            unity3dCustom.Close();
+            protocol.Close();
 
         
         }

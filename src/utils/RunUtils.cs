@@ -192,7 +192,7 @@ namespace Valvobex.utils
          * @return
          */
 
-        private static string _s=""; 
+        private static string _output=""; 
        	/// <summary>
        	/// Runs the command in cmd.exe, then "exit", and waits; returns stdout and stderr joined
        	/// with no line breaks.
@@ -212,8 +212,8 @@ namespace Valvobex.utils
 	
 			p.Start();
 	
-			// _s is static, so concurrent calls mix their output together.
-			_s="";
+			// _output is static, so concurrent calls mix their output together.
+			_output="";
 	
 			p.BeginOutputReadLine();
             p.BeginErrorReadLine();
@@ -226,18 +226,18 @@ namespace Valvobex.utils
 			p.StandardInput.AutoFlush=true; 
             p.WaitForExit();
 
-            return _s;
+            return _output;
         }
 
 
         private static void P_ErrorDataReceived(object sender, DataReceivedEventArgs e)
         {
-            _s += e.Data;
+            _output += e.Data;
         }
 
         private static void P_OutputDataReceived(object sender, DataReceivedEventArgs e)
         {
-            _s += e.Data;
+            _output += e.Data;
         }
 
 

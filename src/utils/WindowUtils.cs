@@ -24,8 +24,8 @@ namespace Valvobex.utils
         /// </summary>
         public static void setDoubleBuff(ListView lv)
         {
-            Type dgvType = lv.GetType();
-            PropertyInfo pi = dgvType.GetProperty("DoubleBuffered",
+            Type lvType = lv.GetType();
+            PropertyInfo pi = lvType.GetProperty("DoubleBuffered",
                 BindingFlags.Instance | BindingFlags.NonPublic);
             pi.SetValue(lv, true, null);
         }

@@ -124,7 +124,7 @@ namespace Valvobex.net.httpret
                 {
                     if (_onOK != null)
                     {
-                        UIThread.call(onRetXX, json);
+                        UIThread.call(callOnOK, json);
                     }
                     else
                     {
@@ -132,7 +132,7 @@ namespace Valvobex.net.httpret
                     }
                 }
                 else
-                    this.error1(json.getInt("code"), json.getString("msg"));
+                    this.onCodeError(json.getInt("code"), json.getString("msg"));
             }
             else
             {
@@ -140,13 +140,13 @@ namespace Valvobex.net.httpret
             }
         }
 
-        private void onRetXX(object o)
+        private void callOnOK(object o)
         {
             _onOK(o as Json, this.data);
             this.data = null;
         }
 
-        private void onRetXX1(object o)
+        private void callOnErr(object o)
         {
             _onErr(o as Json, this.data);
             this.data = null;
@@ -161,14 +161,14 @@ namespace Valvobex.net.httpret
                 Json json = Json.decode(s, false, true);
                 if (json != null)
                 {
-                    UIThread.call(onRetXX1, json);
+                    UIThread.call(callOnErr, json);
                 }
             }
             else
                 Log.log(_errTips, true);
         }
 
-        private void error1(int code, string msg)
+        private void onCodeError(int code, string msg)
         {
             string outS = "";
             if (_dict.ContainsKey(code))
@@ -184,7 +184,7 @@ namespace Valvobex.net.httpret
             {
                 Json rootJson = new Json();
                 rootJson.put("msg", outS);
-                UIThread.call(onRetXX1, rootJson);
+                UIThread.call(callOnErr, rootJson);
             }
             else
                 Console.WriteLine(msg);

@@ -87,7 +87,7 @@ namespace Valvobex.net.socket
         /// <summary>
         /// Enables TCP keep-alive through the KeepAliveValues control code.
         /// </summary>
-        void setHeardbeat()
+        void setHeartbeat()
         {
             byte[] InValue = new byte[] { 1, 0, 0, 0, 32, 78, 0, 0, 32, 78, 0, 0 };
 
@@ -284,7 +284,7 @@ namespace Valvobex.net.socket
             // A closed Socket cannot connect again, so a new one is made on each attempt.
             _socket.Close();
             init();
-            setHeardbeat();
+            setHeartbeat();
             _isConnecting = true;
             try
             {
@@ -458,7 +458,7 @@ namespace Valvobex.net.socket
         /// <summary>
         /// One tick, 100 nanoseconds, so the loop yields without a real pause.
         /// </summary>
-        System.TimeSpan _ts = new System.TimeSpan(1);
+        System.TimeSpan _sleep = new System.TimeSpan(1);
         private void sendLoop()
         {
             long t = 0;
@@ -549,7 +549,7 @@ namespace Valvobex.net.socket
                 }
                 try
                 {
-                    Thread.Sleep(_ts);
+                    Thread.Sleep(_sleep);
                 }
                 catch
                 {

@@ -8,7 +8,7 @@ namespace Valvobex.utils.vo
     class SysComVO
     {
         private string _com;
-        private string _s;
+        private string _text;
         public SysComVO(string s)
         {
             int c1 = s.LastIndexOf('(');
@@ -22,9 +22,9 @@ namespace Valvobex.utils.vo
                 _com = s.Substring(c1 + 1, c2 - c1 - 1);
                 _com = StringUtils.splits(_com, "->")[0];
                 // The text before '(' is kept with its trailing space.
-                _s = _com + " " + s.Substring(0, c1);
+                _text = _com + " " + s.Substring(0, c1);
             }
-            else _com = _s = s;
+            else _com = _text = s;
         }
         public string getCom()
         {
@@ -32,7 +32,7 @@ namespace Valvobex.utils.vo
         }
         public override string ToString()
         {
-            return _s;
+            return _text;
         }
     }
 }
