@@ -62,7 +62,7 @@ namespace Valvobex.utils.zip
         /// <summary>
         /// 把字符串解压成数据集
         /// </summary>
-        /// <param name="Value">经过压缩的数据集字符57串</param>
+        /// <param name="Value">经过压缩的数据集字符串</param>
         /// <returns>返回的数据集对象</returns>
         public static DataSet GetDatasetByString(string Value)
         {
